@@ -60,7 +60,7 @@ public struct CovarFloat
     }
     public Nullable<double> Terminate()
     {
-        if (count == 0) return 0;
+        if (count == 0) return null;
         {
              // Population covariance as E[xy] - E[x]E[y]. For (1,2),(3,6): (20 - 8*4/2)/2 = 2.
              theanswer = (sumproduct - ((sum2 * sum1) / count))/ count ;

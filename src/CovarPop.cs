@@ -60,7 +60,7 @@ public struct CovarPop : IBinarySerialize
     public Nullable<decimal> Terminate()
     {
         // With IsNullIfEmpty the server may return NULL for an empty group without calling this.
-        if (count == 0) return 0;
+        if (count == 0) return null;
         {
              theanswer = (sumproduct - ((sum2 * sum1) / count))/ count ;
             return theanswer;

@@ -37,13 +37,15 @@ public class CovarTests
     }
 
     [Fact]
-    public void EmptyGroupTerminatesToZero()
+    public void GroupWithoutCompleteRowTerminatesToNull()
     {
         CovarFloat f = new CovarFloat();
         CovarPop p = new CovarPop();
         f.Init();
         p.Init();
-        Assert.Equal(0, f.Terminate());
-        Assert.Equal(0m, p.Terminate());
+        f.Accumulate(1, null);
+        p.Accumulate(null, 2);
+        Assert.Null(f.Terminate());
+        Assert.Null(p.Terminate());
     }
 }
