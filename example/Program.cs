@@ -32,8 +32,7 @@ public static class Program
         stored.Read(new BinaryReader(stream));
         pops[0].Merge(stored);
         Console.WriteLine("CovarFloat: " + (floats[0].Terminate()?.ToString() ?? "NULL"));
-        // IsNullIfEmpty: the server returns NULL for a group with no rows without calling Terminate.
-        Console.WriteLine("CovarPop: " + (rows == 0 ? "NULL" : pops[0].Terminate()?.ToString() ?? "NULL"));
+        Console.WriteLine("CovarPop: " + (pops[0].Terminate()?.ToString() ?? "NULL"));
     }
 
     private static double? ToDouble(string field)
